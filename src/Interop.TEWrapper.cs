@@ -192,6 +192,8 @@ namespace TEWrapper
             out bool pBold,
             out bool pItalic,
             out bool pUnderline );
+
+        public virtual extern event _ILMTeEvents_EventUpdateTextToolBarEventHandler EventUpdateTextToolBar;
     }
 
     /// <summary>
@@ -236,6 +238,25 @@ namespace TEWrapper
             out bool pBold,
             out bool pItalic,
             out bool pUnderline );
+    }
+
+    /// <summary>
+    /// The coclass interface: `new CLMTE()` creates a CLMTEClass. It carries the Guid of ILMTE.
+    /// </summary>
+    [Guid( "DB2A3A83-D5CE-4B74-B9E5-B9609248607A" )]
+    [CoClass( typeof( CLMTEClass ) )]
+    [ComImport]
+    public interface CLMTE : ILMTE, _ILMTeEvents_Event
+    {
+    }
+
+    // The runtime serves this event through the provider named here.
+    [ComEventInterface( typeof( _ILMTeEvents ), typeof( _ILMTeEvents_EventProvider ) )]
+    [TypeLibType( TypeLibTypeFlags.FHidden )]
+    [ComVisible( false )]
+    public interface _ILMTeEvents_Event
+    {
+        event _ILMTeEvents_EventUpdateTextToolBarEventHandler EventUpdateTextToolBar;
     }
 
     [TypeLibType( TypeLibTypeFlags.FDispatchable )]
