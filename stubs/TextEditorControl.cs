@@ -159,11 +159,6 @@ namespace TEWrapper.Stubs
             }
         }
 
-        public int Count
-        {
-            get { return m_aSinks.Count; }
-        }
-
         private int QueryInterface( IntPtr aThis, ref Guid aIid, out IntPtr aObject )
         {
             if( aIid != m_IID_IUnknown && aIid != typeof( IConnectionPoint ).GUID )
