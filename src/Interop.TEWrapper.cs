@@ -54,12 +54,8 @@ namespace TEWrapper
 
         private void Init()
         {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint tmpConnectionPoint = null;
-            // This must stay equal to the Guid on _ILMTeEvents, or FindConnectionPoint will not
-            // find the event interface.
-            Guid tmpRiid = new Guid( 0x9CAF2F8B, 0x6134, 0x41C8, 0xAA, 0x81, 0x65, 0x45, 0x7A, 0x03, 0xA1, 0xBE );
-            m_ConnectionPointContainer.FindConnectionPoint( ref tmpRiid, out tmpConnectionPoint );
-            m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)tmpConnectionPoint;
+            Guid tmpRiid = typeof( _ILMTeEvents ).GUID;
+            m_ConnectionPointContainer.FindConnectionPoint( ref tmpRiid, out m_ConnectionPoint );
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
 
