@@ -4,7 +4,6 @@ namespace TEWrapper
     using System.Security;
     using System.Runtime.InteropServices;
     using System.Runtime.CompilerServices;
-    using System.Collections;
 
     // Allow subscription of events implemented in unmanaged code (e.g. some ActiveX controls)
 
@@ -74,11 +73,9 @@ namespace TEWrapper
                 _ILMTeEvents_SinkHelper aSink = new _ILMTeEvents_SinkHelper();
 
                 // Advise the connection point containter of our sink interface.
-                int aCookie = 0;
                 // Each handler gets its own sink and Advise call. The cookie is kept so that this
                 // sink alone can be unadvised later.
-                m_ConnectionPoint.Advise( aSink, out aCookie );
-                aSink.m_dwCookie = aCookie;
+                m_ConnectionPoint.Advise( aSink, out aSink.m_dwCookie );
                 aSink.m_EventUpdateTextToolBarDelegate = handler;
                 m_aEventSinkHelpers.Add( aSink );
             }
@@ -93,12 +90,12 @@ namespace TEWrapper
                 if( m_aEventSinkHelpers != null )
                 {
                     // Find the sink helper associated with this delegate.
-                    int aNumSinkHelpers = (int)((IList)m_aEventSinkHelpers).Count;
+                    int aNumSinkHelpers = m_aEventSinkHelpers.Count;
                     // The count was read before RemoveAt. The loop breaks right after removing, so
                     // it never indexes past the shrunken list.
                     for( int aCurrSinkHelper = 0; aCurrSinkHelper < aNumSinkHelpers; aCurrSinkHelper++ )
                     {
-                        _ILMTeEvents_SinkHelper aSinkHelper = (_ILMTeEvents_SinkHelper)((IList)m_aEventSinkHelpers)[ aCurrSinkHelper ];
+                        _ILMTeEvents_SinkHelper aSinkHelper = (_ILMTeEvents_SinkHelper)m_aEventSinkHelpers[ aCurrSinkHelper ];
                         // Only the first sink whose delegate equals the handler is removed. A
                         // handler added twice needs two removals.
                         if( aSinkHelper.m_EventUpdateTextToolBarDelegate != null &&
